@@ -200,7 +200,7 @@ namespace WPFExcelReport
                         & rows["WAFZUSATZ"].ToString() == finish)
                         )
                     {
-                        exAgent.SetCellValue(12 + iloop * 2, 20, color, false);
+                        exAgent.SetCellValue(12 + iloop * 2, 20, finish, false);
 
                         strAuftrag = dwWAFARBEN["WAFBEZ"].ToString();
                         strAuftrag = GetGB2312Value(strAuftrag);
