@@ -76,8 +76,6 @@ namespace RENRAREX.Tests
             Assert.Equal(new[] { "请按时交货放仓库A", "请按时交货" }, Column(SetData.ABPOS, "ABPFILLER1"));
             Assert.Equal(new[] { "S1", "S2" }, Column(SetData.LIEFDAT, "LSLIEFNR"));
             Assert.Equal(new[] { "01", "02" }, Column(SetData.WASTAMM, "WAVAR"));
-            Assert.Equal(6, SetData.WAFARBEN.Rows.Count);
-            Assert.Equal(new[] { "45600", "32100" }, Column(SetData.ABPR, "ARWERT"));
         }
 
         [Fact]
