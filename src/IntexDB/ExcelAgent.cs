@@ -23,6 +23,7 @@ namespace ExcelX.ExcelLib
 
         public ExcelAgent()
         {
+            _app = new Dictionary<string, HSSFWorkbook>();
         }
 
         public ExcelAgent(Dictionary<string, object> dicParamater)

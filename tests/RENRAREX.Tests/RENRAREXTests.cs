@@ -119,6 +119,18 @@ namespace RENRAREX.Tests
         }
 
         [Fact]
+        public void PrintThroughTheAgentTheReportMakesWritesTheFile()
+        {
+            string report = @"C:\IntexReport\Production\AB001234.xls";
+            RENRAREXReport m_rpt = new RENRAREXReport(dicParamater);
+            m_rpt.dsSource = Query("AB", "1234");
+            m_rpt.WriteExcelReport("EXCEL");
+
+            Assert.True(File.Exists(report));
+            File.Delete(report);
+        }
+
+        [Fact]
         public void PrintWithNoOrderQueriedWritesNoFile()
         {
             string[] before = Reports();
