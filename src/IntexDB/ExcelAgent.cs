@@ -14,7 +14,7 @@ namespace ExcelX.ExcelLib
         /// <summary>
         /// The workbooks that the agent holds by file name, where Excel's application stood.
         /// </summary>
-        public Dictionary<string, HSSFWorkbook> _app;
+        public Dictionary<string, HSSFWorkbook> _app = new Dictionary<string, HSSFWorkbook>();
         public string Company;
         public string strExcelFile;
         public string FileName;
@@ -23,12 +23,10 @@ namespace ExcelX.ExcelLib
 
         public ExcelAgent()
         {
-            _app = new Dictionary<string, HSSFWorkbook>();
         }
 
         public ExcelAgent(Dictionary<string, object> dicParamater)
         {
-            _app = new Dictionary<string, HSSFWorkbook>();
         }
 
         public void CheckWorkBook(string orderno)
