@@ -53,7 +53,6 @@ namespace WPFExcelReport
 
         public override void WriteExcelReport(string fileType)
         {
-            bool blOldWay = false;
             try
             {
                 strExcelFile = "DALLANO\\DALLANOStandard.xls";
@@ -220,7 +219,7 @@ namespace WPFExcelReport
                         )
                     {
                         strAuftrag = dwABPR["ARWERT"].ToString();
-                        strAuftrag = (Math.Round(Convert.ToDouble(strAuftrag) * 0.001, 3)).ToString() ?? "";
+                        strAuftrag = Math.Round(Convert.ToDouble(strAuftrag) * 0.001, 3).ToString();
                         exAgent.SetCellValue(12 + iloop * 2, 32, strAuftrag, false);
                     }
                 }
@@ -268,13 +267,11 @@ namespace WPFExcelReport
         private string CreateFile(string orderno)
         {
             string strResult = "";
-            string orderCode = "";
             string sheetType = "AB05DOC";
             string strOldFileName = Path.Combine(PathHelper.ApplicationPath, @"Report\DALLANO\DALLANOStandard.xls");
             try
             {
                 string strCompany = "";
-                orderCode = orderno;
 
                 exAgent.Open(strOldFileName);
                 exAgent.Company = this.strCompany;
@@ -285,7 +282,6 @@ namespace WPFExcelReport
 
                 strResult = exAgent.FileName;
                 FillInEXCEL();
-                string temp = exAgent.FileName;
                 exAgent.Save("");
                 exAgent.Close();
             }
@@ -298,8 +294,6 @@ namespace WPFExcelReport
 
         private void LocalFile(string ordernumer)
         {
-            DataRow dwABKOPF = dsSource.Tables["ABKOPF"].Rows[0];
-
             string filename = ordernumer + ".xls";
             string filenameW = @"C:\Windows\Temp\" + filename;
             string strfilename = "";
