@@ -19,9 +19,9 @@ namespace WPFExcelReport
         public IntexReptServBLClient proxy;
         private Dictionary<string, object> dicParamater;
         public DataSet dsResult;
-        private string ABPAUFFKRS;
-        private string ABPAUFFLFD;
-        private string ABPAUFFPOS;
+        private string ABPAUFKRS;
+        private string ABPAUFLFD;
+        private string ABPAUFPOS;
         private string WBBTP;
         public OracleCommand orlReadCommand = new OracleCommand();
         public DataSet setUI = new DataSet();
