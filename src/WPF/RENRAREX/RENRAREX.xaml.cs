@@ -53,12 +53,12 @@ namespace WPFExcelReport
 
 		private string KRS
 		{
-			get { return m_Data.Right("  " + this.txtABPAUFKRS.Text.ToString().Trim(), 2); }
+			get { return m_Data.Right("  " + this.txtABPAUFKRS.Text.Trim(), 2); }
 		}
 
 		private string LFD
 		{
-			get { return m_Data.Right("000000" + this.txtABPAUFLFD.Text.ToString().Trim(), 6); }
+			get { return m_Data.Right("000000" + this.txtABPAUFLFD.Text.Trim(), 6); }
 		}
 
 		public RENRAREX()
@@ -109,9 +109,6 @@ namespace WPFExcelReport
 
 		private void btnPrint_Click(object sender, System.EventArgs e)
 		{
-			DataSet dsData = new DataSet();
-			if (dsData == null) return;
-
 			m_DataX = new RENRAREXData(dicParamater);
 			m_DataX.OracleDB = this.OracleDB;
 			m_DataX.proxy = this.proxy;
